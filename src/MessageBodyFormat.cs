@@ -1,0 +1,6 @@
+namespace Rendario.Mail {
+    public enum MessageBodyFormat {
+        PlainText,
+        Html
+    }
+}
