@@ -87,6 +87,28 @@ namespace Rendario.Mail {
         }
     }
 
+    public class SenderServerSettings {
+
+        public int Port { get; set; }
+
+        public void CopyTo(SenderServerSettings other) {
+            other.Port = Port;
+        }
+
+        public bool EqualTo(SenderServerSettings other) {
+            return other != null
+                && other.Port == Port;
+        }
+
+        public override string ToString() {
+            return string.Format("Service port: {0}.", this.Port);
+        }
+
+        public bool AreRequiredParametersSet() {
+            return Port != 0;
+        }
+    }
+
     public class SenderSettings : Settings {
 
         [XmlAttribute]

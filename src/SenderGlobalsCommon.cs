@@ -1,0 +1,4 @@
+namespace Rendario.Mail {
+    public class SenderGlobalsCommon {
+    }
+}
