@@ -9,8 +9,8 @@ namespace Rendario.Mail {
 
         public static string Encode(string plainString) {
 
-            byte[] plain_byte_array = Encrypt(plainString ?? "", GetCryptoProvider());
-            return Convert.ToBase64String(plain_byte_array);
+            byte[] cypher_byte_array = Encrypt(plainString ?? "", GetCryptoProvider());
+            return Convert.ToBase64String(cypher_byte_array);
         }
 
         public static string Decode(string encodedString) {
@@ -45,16 +45,16 @@ namespace Rendario.Mail {
 
         private static string Decrypt(byte[] cypherText, SymmetricAlgorithm cryptoProvider) {
             MemoryStream ms = new MemoryStream(cypherText);
-            CryptoStream encStream = new CryptoStream(
+            CryptoStream decStream = new CryptoStream(
                 ms,
                 cryptoProvider.CreateDecryptor(),
                 CryptoStreamMode.Read);
-            StreamReader sReader = new StreamReader(encStream);
+            StreamReader sReader = new StreamReader(decStream);
 
             string val = sReader.ReadLine();
 
             sReader.Close();
-            encStream.Close();
+            decStream.Close();
             ms.Close();
 
             return val;
